@@ -132,4 +132,19 @@ namespace TalroRix
 		public NotAnArrayException(string cName, string pName, Exception inner) : base(m_cMessage, cName, pName, inner){}
         protected NotAnArrayException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
+
+	[Serializable]
+	public class WireException: TalroRixException
+	{
+		public WireException(string message, Exception inner) : base(message, inner){}
+		public WireException(string message, string cName, string pName, Exception inner) : base(message, cName, pName, inner){}
+        protected WireException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+	}
+
+	/// <summary>
+	/// Each block holds one; nothing is called on it.
+	/// </summary>
+	public class ExceptionNotification
+	{
+	}
 }

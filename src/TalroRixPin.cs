@@ -3,6 +3,35 @@ using System;
 namespace TalroRix
 {
     /// <summary>
+    /// The kinds of pin. The files name some kinds in more than one word; those words are one
+    /// value, so that each part sees the same pin.
+    /// </summary>
+    public enum PinType
+    {
+        Empty,
+        Data,
+        Unknown,
+        NoPin = Unknown,
+        ControlIn,
+        Control = ControlIn,
+        Start = ControlIn,
+        DataIn,
+        Value = DataIn,
+        StatusIn,
+        StateIn = StatusIn,
+        Time = StatusIn,
+        ActionIn,
+        Continue = ActionIn,
+        ReferenceIn,
+        RemoteEventIn = ReferenceIn,
+        DataOut,
+        StatusOut = DataOut,
+        OutputValue = DataOut,
+        ControlOut,
+        OutputComplete = ControlOut
+    }
+
+    /// <summary>
     /// This class describes a single pin on a component.
     /// </summary>
     public class TalroRixPin 
