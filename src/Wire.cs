@@ -392,33 +392,33 @@ namespace TalroRix
 								newWire.sinkTriggerEvent();
 					}
 					
-					// This loop runs without a null check, so a null s_newBlocks throws here; the
-					// empty catch below then skips the commit, and the lists stay pending.
-					foreach (object objBlock in s_newBlocks)
-						ErrorManager.AddErrorCatcher(objBlock);
+					if (s_newBlocks != null)
+						foreach (object objBlock in s_newBlocks)
+							ErrorManager.AddErrorCatcher(objBlock);
 					
-					foreach (Wire newWire in s_newWires)
-					{
-						if(newWire.SourceControl != null)
+					if (s_newWires != null)
+						foreach (Wire newWire in s_newWires)
 						{
-							ITalroRix obj = (ITalroRix)newWire.SourceControl;	
-							if(obj != null)
-								obj.SetIsWired(true);
-						}
-						if(newWire.SinkControl != null)
-						{
-							ITalroRix obj = (ITalroRix)newWire.SinkControl;
-							if(obj != null)
+							if(newWire.SourceControl != null)
 							{
-								obj.SetIsWired(true);
+								ITalroRix obj = (ITalroRix)newWire.SourceControl;	
+								if(obj != null)
+									obj.SetIsWired(true);
+							}
+							if(newWire.SinkControl != null)
+							{
+								ITalroRix obj = (ITalroRix)newWire.SinkControl;
+								if(obj != null)
+								{
+									obj.SetIsWired(true);
 
-								//if it is on an edit box - this wire has control in connected
-								//boolean is to disable this edit box
-								if(obj.GetPinType(newWire.m_strSinkProperty) == PinType.Control)
-									obj.SetControlInConnected(true);
+									//if it is on an edit box - this wire has control in connected
+									//boolean is to disable this edit box
+									if(obj.GetPinType(newWire.m_strSinkProperty) == PinType.Control)
+										obj.SetControlInConnected(true);
+								}
 							}
 						}
-					}
 
 					//check for presence of start blocks and store them
 
