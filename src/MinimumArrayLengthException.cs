@@ -6,6 +6,7 @@ namespace TalroRix
 	/// <summary>
 	/// Summary description for MinimumArrayLengthException.
 	/// </summary>
+	[Serializable]
 	public class MinimumArrayLengthException : TalroRixException
 	{
 		//
