@@ -350,13 +350,13 @@ namespace TalroRix
 						RegistryKey key3;
 						try
 						{
-							key3 = key.OpenSubKey( "SoftWARE\\TalroRix Technology\\TalroRix for Visual Studio.Net" );
-							m_strHelpFile =  key3.GetValue( "Path" ).ToString() + "TalroRix.chm";
+							using ( key3 = key.OpenSubKey( "SoftWARE\\TalroRix Technology\\TalroRix for Visual Studio.Net" ) )
+								m_strHelpFile =  key3.GetValue( "Path" ).ToString() + "TalroRix.chm";
 						}
 						catch
 						{
-							key3 = key.OpenSubKey( "SoftWARE\\TalroRix Technology\\TalroRix Component Suite" );
-							m_strHelpFile =  key3.GetValue( "Path" ).ToString() + "Components.chm";
+							using ( key3 = key.OpenSubKey( "SoftWARE\\TalroRix Technology\\TalroRix Component Suite" ) )
+								m_strHelpFile =  key3.GetValue( "Path" ).ToString() + "Components.chm";
 						}
 					}
 					Form frm = new Form();
@@ -602,7 +602,7 @@ namespace TalroRix
 				else
 				{
 					TalroRixPin p = GetPin( propName );
-					if ( p.Type == PinType.ActionIn)
+					if ( p != null && p.Type == PinType.ActionIn)
 					{
 						p.ActionPending = true;
 						InvokeActionList();
@@ -907,8 +907,14 @@ namespace TalroRix
 					// While a ValidateGroup handler runs, setPropertyValid ignores all calls. This
 					// stops validity changes made by handlers from echoing back into this block.
 					m_bBusyValidating = true;
-					ValidateGroup( this, e );
-					m_bBusyValidating = false;
+					try
+					{
+						ValidateGroup( this, e );
+					}
+					finally
+					{
+						m_bBusyValidating = false;
+					}
 				}
 			}
 		}

@@ -34,14 +34,14 @@ namespace TalroRix
 			try
 			{				
 				// Check if it is an Int32
-				Value = Convert.ChangeType( obj, TypeCode.Int32 );
+				Value = Convert.ChangeType( obj, TypeCode.Int32, culture );
 			}
 			catch(Exception)
 			{
 				try
 				{
 					// Check if it is a Double
-					Value = Convert.ChangeType( obj, TypeCode.Double );
+					Value = Convert.ChangeType( obj, TypeCode.Double, culture );
 				}
 				catch
 				{
@@ -86,7 +86,7 @@ namespace TalroRix
 			try
 			{				
 				// Check if we can convert to a double						
-				Value = Convert.ChangeType( obj, TypeCode.Double );
+				Value = Convert.ChangeType( obj, TypeCode.Double, culture );
 			}
 			catch(Exception)
 			{				

@@ -199,16 +199,16 @@ public abstract class UserControl : System.Windows.Forms.UserControl, ITalroRix 
                         // If this key or its Path value is missing, the exception falls to the
                         // catch, which tries the second key. The resolved file is kept in
                         // m_strHelpFile, so later calls skip the registry.
-                        RegistryKey rkey = rk.OpenSubKey(@"SoftWARE\TalroRix Technology\TalroRix for Visual Studio.Net");
-                        // Path is joined to the file name directly, so the value must end in a
-                        // path separator.
-                        m_strHelpFile = rkey.GetValue("Path").ToString() + @"TalroRix.chm";
+                        using (RegistryKey rkey = rk.OpenSubKey(@"SoftWARE\TalroRix Technology\TalroRix for Visual Studio.Net"))
+                            // Path is joined to the file name directly, so the value must end in a
+                            // path separator.
+                            m_strHelpFile = rkey.GetValue("Path").ToString() + @"TalroRix.chm";
                     }
 
                     // Try to return the path for the TalroRix Component Suite help file
                     catch {
-                        RegistryKey rkey = rk.OpenSubKey(@"SoftWARE\TalroRix Technology\TalroRix Component Suite");
-                        m_strHelpFile = rkey.GetValue("Path").ToString() + @"Components.chm";
+                        using (RegistryKey rkey = rk.OpenSubKey(@"SoftWARE\TalroRix Technology\TalroRix Component Suite"))
+                            m_strHelpFile = rkey.GetValue("Path").ToString() + @"Components.chm";
                     }
                 }
                 
@@ -473,7 +473,7 @@ public abstract class UserControl : System.Windows.Forms.UserControl, ITalroRix 
                 TalroRixPin pin = GetPin(propName);
                 // The pin is pending only during InvokeActionList, so ActionPending(name) reads
                 // true inside InvokePendingActions.
-                if (pin.Type == PinType.ActionIn) {
+                if (pin != null && pin.Type == PinType.ActionIn) {
                     pin.ActionPending = true; 
                     InvokeActionList();
                     pin.ActionPending = false; 
@@ -676,8 +676,12 @@ public abstract class UserControl : System.Windows.Forms.UserControl, ITalroRix 
                 // While this flag is set, setPropertyValid ignores calls, which breaks loops
                 // through the handlers.
                 m_bBusyValidating = true;
-                ValidateGroup(this, e);
-                m_bBusyValidating = false;
+                try {
+                    ValidateGroup(this, e);
+                }
+                finally {
+                    m_bBusyValidating = false;
+                }
             }
         }
     }

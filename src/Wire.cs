@@ -447,8 +447,9 @@ namespace TalroRix
 				
 				}
 			}			
-			catch (Exception)
+			catch (Exception e)
 			{
+				ErrorManager.ThrowError(null, e);
 			}
 		}
 		
@@ -574,6 +575,7 @@ namespace TalroRix
 								{                                    
 									WireException wireException = new WireException( m_strFormName + "." + m_strControlName + " could not read property " + m_strSource + "." + m_strSourceProperty, e );
 									ReportException(m_source, wireException );
+									return;
 								}
 							}
 						}
@@ -692,7 +694,9 @@ namespace TalroRix
 					Microsoft.Win32.RegistryKey subKey = key.OpenSubKey(@"SoftWARE\TalroRix Technology\TalroRix for Visual Studio.Net");
 					// Throws when the registry key or the "Path" value is missing; the empty catch
 					// then just skips opening help.
-					string basepath = subKey.GetValue("Path").ToString();
+					string basepath;
+					using (subKey)
+						basepath = subKey.GetValue("Path").ToString();
 					Form form = new Form();
 					Help.ShowHelp(form, basepath + "TalroRix.chm", strPage);
 				}
@@ -856,6 +860,8 @@ namespace TalroRix
 
 		public static void RemoveTalroRixControl(object oldControl)
 		{
+			if ( s_newBlocks != null )
+				s_newBlocks.Remove(oldControl);
 			s_oldBlocks.Remove(oldControl);
 		}
 	    

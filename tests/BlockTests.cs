@@ -31,6 +31,7 @@ namespace TalroRix.Tests
 			Assert.Equal( 7.0, add.Sum );
 
 			loose.A = 4;
+			loose.Note = "a plain property";
 			Assert.Empty( loose.Log );
 			loose.Reset = true;
 			Assert.Equal( "Reset", string.Join( " ", loose.Log ) );
@@ -43,6 +44,7 @@ namespace TalroRix.Tests
 			var src = new Source { FormName = "F2", ControlName = "Src" };
 			var display = new Display { FormName = "F2", ControlName = "Show" };
 			form.Controls.Add( display );
+			new Display().Caption = "unwired";
 			Connect( "F2", "Src", "Changed", "Value", "Show", "Value" );
 			Diagram.Initialize( form );
 
@@ -74,6 +76,15 @@ namespace TalroRix.Tests
 			go.Operate();
 			Assert.Equal( 1, gated.Log.Count( s => s == "Run" ) );
 			Assert.Equal( 3.0, gated.Sum );
+
+			// A ValidateGroup handler that throws once leaves the block's validity working.
+			bool fail = true;
+			add.ValidateGroup += delegate { if ( fail ) { fail = false; throw new System.InvalidOperationException(); } };
+			Assert.Throws<System.InvalidOperationException>( () => ( (ITalroRix)add ).SetPropertyValid( "A", false ) );
+			src.Value = 4;
+			src.Operate();
+			Assert.Equal( 2, add.Log.Count( s => s == "Run" ) );
+			Assert.Equal( 8.0, add.Sum );
 		}
 
 		[Fact]
@@ -82,6 +93,7 @@ namespace TalroRix.Tests
 			var bad = new Adder { FormName = "F6", ControlName = "Bad", ThrowInRun = true };
 			var catcher = new Catcher { FormName = "F6", ControlName = "Cat" };
 			Diagram.Initialize( null );
+			Assert.True( Wire.IsInitialized() );
 			System.Exception raised = null;
 			bad.ErrorOccurred += ( s, e ) => raised = e.Exception;
 

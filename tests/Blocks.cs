@@ -79,6 +79,11 @@ namespace TalroRix.Tests
 			set { PropertySet( "Reset" ); }
 		}
 
+		public string Note
+		{
+			set { PropertySet( "Note" ); }
+		}
+
 		public double Sum { get; private set; }
 
 		protected override void RunBlock()
@@ -140,6 +145,11 @@ namespace TalroRix.Tests
 		public string Shown
 		{
 			get { return m_label.Text; }
+		}
+
+		public string Caption
+		{
+			set { m_label.Text = value; PropertySet( "Caption" ); }
 		}
 
 		protected override void RunBlock()

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
@@ -48,6 +49,18 @@ namespace TalroRix.Tests
 			var numeric = new NumericInputConverter();
 			Assert.Equal( 5.0, numeric.ConvertFrom( "5" ) );
 			Assert.Equal( "abc", numeric.ConvertFrom( "abc" ) );
+
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo( "de-DE" );
+			try
+			{
+				Assert.Equal( 4.5, simple.ConvertFromInvariantString( "4.5" ) );
+				Assert.Equal( 4.5, numeric.ConvertFromInvariantString( "4.5" ) );
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]
