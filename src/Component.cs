@@ -271,7 +271,7 @@ namespace TalroRix
 		{
 			TalroRixPin sp = GetPin(propName);
 			if (sp != null) return sp.Type;
-			else return PinType.NoPin;
+			else return PinType.Unknown;
 		}
 
 		#endregion
@@ -587,13 +587,13 @@ namespace TalroRix
 							case PinType.DataIn:
 								DataReceivedOnDI(p);
 								break;
-							case PinType.StateIn:
+							case PinType.StatusIn:
 								DataReceivedOnSI(p);
 								break;
 							case PinType.ActionIn:
 								DataReceivedOnAI(p);
 								break;
-							case PinType.RemoteEventIn:
+							case PinType.ReferenceIn:
 								DataReceivedOnRI(p);
 								break;
 						}
@@ -632,7 +632,7 @@ namespace TalroRix
 							if (valid) ValidateDI(p);
 							else InvalidateDI(p);
 							break;
-						case PinType.StateIn:
+						case PinType.StatusIn:
 							if (valid) ValidateSI(p);
 							else InvalidateSI(p);
 							break;
@@ -640,7 +640,7 @@ namespace TalroRix
 							if (valid) ValidateAI(p);
 							else InvalidateAI(p);
 							break;
-						case PinType.RemoteEventIn:
+						case PinType.ReferenceIn:
 							if (valid) ValidateRI(p);
 							else InvalidateRI(p);
 							break;

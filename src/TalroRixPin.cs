@@ -3,32 +3,20 @@ using System;
 namespace TalroRix
 {
     /// <summary>
-    /// The kinds of pin. The files name some kinds in more than one word; those words are one
-    /// value, so that each part sees the same pin.
+    /// The kinds of pin.
     /// </summary>
     public enum PinType
     {
         Empty,
         Data,
         Unknown,
-        NoPin = Unknown,
         ControlIn,
-        Control = ControlIn,
-        Start = ControlIn,
         DataIn,
-        Value = DataIn,
         StatusIn,
-        StateIn = StatusIn,
-        Time = StatusIn,
         ActionIn,
-        Continue = ActionIn,
         ReferenceIn,
-        RemoteEventIn = ReferenceIn,
         DataOut,
-        StatusOut = DataOut,
-        OutputValue = DataOut,
-        ControlOut,
-        OutputComplete = ControlOut
+        ControlOut
     }
 
     /// <summary>
@@ -39,7 +27,7 @@ namespace TalroRix
         private string      m_name;             //!< The name of the pin.
         private PinType     m_type;             //!< The type of this pin.
         private bool        m_bValid;           //!< Whether the value of this pin is valid.
-        private int         m_groupNumber;      //!< The group of this pin. An input group, for example, contains a value pin and a time pin.
+        private int         m_groupNumber;      //!< The group of this pin. An input group, for example, contains a data pin and a status pin.
         private bool        m_bActionPending;   //!< Whether this pin has an action that needs to be run on it.
     
         /// <summary>
@@ -133,7 +121,7 @@ namespace TalroRix
         {
             // Empty, and any type not listed here, is neither input nor output, so a false result
             // does not mean the pin is an output pin.
-            if ((m_type == PinType.Value)||(m_type == PinType.Time)||(m_type == PinType.Start) || (m_type == PinType.Continue))
+            if ((m_type == PinType.DataIn)||(m_type == PinType.StatusIn)||(m_type == PinType.ControlIn) || (m_type == PinType.ActionIn))
                 return true;
             else
                 return false;
@@ -145,7 +133,7 @@ namespace TalroRix
         public bool IsOutputPin()
         {
             // The two lists do not overlap, so no pin is both input and output.
-            if ((m_type == PinType.OutputValue)||(m_type == PinType.OutputComplete))
+            if ((m_type == PinType.DataOut)||(m_type == PinType.ControlOut))
                 return true;
             else
                 return false;

@@ -239,8 +239,8 @@ public abstract class UserControl : System.Windows.Forms.UserControl, ITalroRix 
         RaiseValidateGroup(PinGroup.All, false);
         
         foreach (TalroRixPin item in m_pinList.Values) {
-            // Only StatusOut and ControlOut pins change here. Input pins keep their state.
-            if ((item.Type == PinType.StatusOut) || (item.Type == PinType.ControlOut))
+            // Only DataOut and ControlOut pins change here. Input pins keep their state.
+            if ((item.Type == PinType.DataOut) || (item.Type == PinType.ControlOut))
                 item.Valid = false;
 		}
     }
@@ -252,7 +252,7 @@ public abstract class UserControl : System.Windows.Forms.UserControl, ITalroRix 
         RaiseValidateGroup(PinGroup.All, true);
         
         foreach (TalroRixPin item in m_pinList.Values) {
-            if ((item.Type == PinType.StatusOut) || (item.Type == PinType.ControlOut))
+            if ((item.Type == PinType.DataOut) || (item.Type == PinType.ControlOut))
                 item.Valid = true;
 		}
     }
@@ -586,7 +586,7 @@ public abstract class UserControl : System.Windows.Forms.UserControl, ITalroRix 
     // Method : UpdateBlockOutputs
     //-------------------------------------------
     protected virtual void UpdateBlockOutputs() {
-        // Data events come first, then the status group, then any status output still invalid, and
+        // Data events come first, then the status group, then any data output still invalid, and
         // Control Out last. Downstream blocks therefore see data and status valid before the
         // control pulse.
         GenerateDataEvents();
@@ -702,8 +702,8 @@ public abstract class UserControl : System.Windows.Forms.UserControl, ITalroRix 
         // Check for any non validated outputs that are not shared
         ArrayList groupsIInvalidated = new ArrayList();
         foreach (TalroRixPin item in m_pinList.Values) {
-            // Status outputs that no group event validated during the run are validated here.
-            if ((item.Type == PinType.StatusOut) && !item.Valid) {
+            // Data outputs that no group event validated during the run are validated here.
+            if ((item.Type == PinType.DataOut) && !item.Valid) {
                 item.Valid = true;
 
                 // Add unique groups to the list
@@ -843,7 +843,7 @@ public abstract class UserControl : System.Windows.Forms.UserControl, ITalroRix 
         ArrayList unvalidatedPins = new ArrayList();
 
         foreach (TalroRixPin item in m_pinList.Values) {
-            if ((item.Type == PinType.StatusOut) && !item.Valid) {
+            if ((item.Type == PinType.DataOut) && !item.Valid) {
                 bFoundSomeInvalidPins = true;
                 unvalidatedPins.Add(item.Name);
             }

@@ -414,7 +414,7 @@ namespace TalroRix
 
 									//if it is on an edit box - this wire has control in connected
 									//boolean is to disable this edit box
-									if(obj.GetPinType(newWire.m_strSinkProperty) == PinType.Control)
+									if(obj.GetPinType(newWire.m_strSinkProperty) == PinType.ControlIn)
 										obj.SetControlInConnected(true);
 								}
 							}
