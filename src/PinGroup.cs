@@ -13,11 +13,11 @@ public class PinGroup {
     private const int m_ctrlOut = 999;
     
     public static int None {
-        get { return -1; }
+        get { return m_none; }
     }    
 
     public static int All {
-        get { return 0; }
+        get { return m_all; }
     }
 
     /// <summary>

@@ -663,7 +663,7 @@ namespace TalroRix
 
 		private void validate(int nGroupNumber, bool bValid)
 		{
-			if ((nGroupNumber == 0) || (nGroupNumber == m_nSourceGroup))
+			if ((nGroupNumber == PinGroup.All) || (nGroupNumber == m_nSourceGroup))
 			{
 				if (m_bValidPath != bValid)
 				{
