@@ -48,12 +48,12 @@ namespace TalroRix
 
 		//private collections - used for static binding
 		private static ArrayList s_newWires = null; //array of Wire objects
-		private static ArrayList m_apStartBlocks = null; //array of Wire objects
+		private static ArrayList s_apStartBlocks = null; //array of start blocks
 		private static ArrayList s_oldWires = new ArrayList(); //array of Wire objects
 		private static ArrayList s_newBlocks = null; //array of all controls
 		private static ArrayList s_oldBlocks = new ArrayList(); //array of all controls
 		
-		private	static bool		m_bStarted = false;
+		private	static bool		s_bStarted = false;
 
 		public Wire() 
 			: base()
@@ -422,13 +422,13 @@ namespace TalroRix
 
 					//check for presence of start blocks and store them
 
-					m_apStartBlocks = new ArrayList();					
+					s_apStartBlocks = new ArrayList();					
 					if (s_newBlocks != null)
 					{					
 						foreach (object obj in s_newBlocks)
 						{
 							if(obj is IStartBlock)
-								m_apStartBlocks.Add(obj);								
+								s_apStartBlocks.Add(obj);								
 						}					
 					}
 
@@ -462,13 +462,13 @@ namespace TalroRix
 
 		public static void TriggerStartBlocks()
 		{
-			m_bStarted = true;
+			s_bStarted = true;
 			
-			if(m_apStartBlocks != null)
+			if(s_apStartBlocks != null)
 			{
-				if(m_apStartBlocks.Count > 0)
+				if(s_apStartBlocks.Count > 0)
 				{
-					foreach (IStartBlock obj in m_apStartBlocks)
+					foreach (IStartBlock obj in s_apStartBlocks)
 					{
 						obj.Invalidate();
 						obj.Start();
@@ -479,7 +479,7 @@ namespace TalroRix
 
 		public static bool Started()
 		{
-			return m_bStarted;
+			return s_bStarted;
 		}
 
 		//Raises the "Changed" event on the Source object.
