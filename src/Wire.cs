@@ -314,14 +314,14 @@ namespace TalroRix
 		public void RaiseRunBlock()
 		{			
 			EventArgs evtArg = new EventArgs();
-			if (RunBlock != null) RunBlock((object)this, evtArg);
+			if (RunBlock != null) RunBlock(this, evtArg);
 		}
 		
 		// This event occurs right after the blocks it is connected to run
 		public void RaiseControlOut()
 		{			
 			EventArgs evtArg = new EventArgs();
-			if (ControlOut != null) ControlOut((object)this, evtArg);
+			if (ControlOut != null) ControlOut(this, evtArg);
 		}
 
 		private bool hasSameSourceAs(Wire wire)
@@ -553,7 +553,7 @@ namespace TalroRix
 							// sends the value 0; a null one goes down the reflection path and
 							// reports an error.
 							if (m_strSourceProperty == "")//no property - just pull out signalling function
-								m_value = (object)0;
+								m_value = 0;
 							else
 							{							
 								try
@@ -564,11 +564,10 @@ namespace TalroRix
 									}
 									catch(Exception)
 									{   
-										object[] objParams = null;
 										// get data from property
 										Type typeSource = m_source.GetType();
 										PropertyInfo piSource = typeSource.GetProperty(m_strSourceProperty);
-										m_value = piSource.GetValue(m_source, objParams);
+										m_value = piSource.GetValue(m_source, null);
 									}
 								}
 								catch (Exception e)
@@ -624,12 +623,10 @@ namespace TalroRix
 									}
 									catch(Exception)
 									{
-										object[] objParams = null;
-
 										// get data from property
 										Type typeSink = m_sink.GetType();
 										PropertyInfo piSink = typeSink.GetProperty(m_strSinkProperty);
-										piSink.SetValue(m_sink, m_value, objParams);
+										piSink.SetValue(m_sink, m_value, null);
 									}
 								}
 								catch(Exception outerError)
