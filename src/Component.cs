@@ -839,8 +839,7 @@ namespace TalroRix
 
 		private TalroRixPin GetPin( string name )
 		{
-			TalroRixPin p = (TalroRixPin) m_pinList[name];
-			return p;
+			return (TalroRixPin) m_pinList[name];
 		}
 
 		/// <summary>

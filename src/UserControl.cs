@@ -726,8 +726,7 @@ public abstract class UserControl : System.Windows.Forms.UserControl, ITalroRix 
 	//------------------------------------
 	private TalroRixPin GetPin(string name) {
         // The Hashtable indexer gives null for an unknown or missing name instead of throwing.
-        TalroRixPin pin = (TalroRixPin)m_pinList[name];
-        return pin;
+        return (TalroRixPin)m_pinList[name];
     }
 
     //------------------------------------
