@@ -269,8 +269,8 @@ namespace TalroRix
 
 		PinType ITalroRix.GetPinType(string propName)
 		{
-			TalroRixPin sp = GetPin(propName);
-			if (sp != null) return sp.Type;
+			TalroRixPin pin = GetPin(propName);
+			if (pin != null) return pin.Type;
 			else return PinType.Unknown;
 		}
 
@@ -747,8 +747,8 @@ namespace TalroRix
 		/// </summary>
 		private bool getPropertyValid( string propName )
 		{
-			TalroRixPin sp = (TalroRixPin) m_pinList[propName];
-			if (sp != null) return sp.Valid;
+			TalroRixPin pin = (TalroRixPin) m_pinList[propName];
+			if (pin != null) return pin.Valid;
 			else return false;
 		}
 

@@ -857,27 +857,27 @@ public abstract class UserControl : System.Windows.Forms.UserControl, ITalroRix 
     [Conditional("DEBUG")]
     protected void VerifyKeyName(string pinName, ref bool bVerify) {
         // Test for a key pair in the control class
-        Type ourControl = this.GetType();
+        Type classType = this.GetType();
         string s = string.Empty;        
         
         // bVerify becomes true if the name matches a public or non-public instance property, event
         // or method. An overloaded name makes GetMethod throw AmbiguousMatchException.
-        PropertyInfo prop = ourControl.GetProperty(pinName, BindingFlags.Instance | BindingFlags.Public);
-        PropertyInfo method = ourControl.GetProperty(pinName, BindingFlags.Instance | BindingFlags.NonPublic);
+        PropertyInfo prop1 = classType.GetProperty(pinName, BindingFlags.Instance | BindingFlags.Public);
+        PropertyInfo prop2 = classType.GetProperty(pinName, BindingFlags.Instance | BindingFlags.NonPublic);
         
-        if (prop != null || method != null)
+        if (prop1 != null || prop2 != null)
             bVerify = true;
         else {
                 
-            EventInfo eventProp = ourControl.GetEvent(pinName, BindingFlags.Instance | BindingFlags.Public);
-            EventInfo eventMethod = ourControl.GetEvent(pinName, BindingFlags.Instance | BindingFlags.NonPublic);
+            EventInfo event1 = classType.GetEvent(pinName, BindingFlags.Instance | BindingFlags.Public);
+            EventInfo event2 = classType.GetEvent(pinName, BindingFlags.Instance | BindingFlags.NonPublic);
             
-            if (eventProp != null || eventMethod != null)
+            if (event1 != null || event2 != null)
                 bVerify = true;
             else {
                     
-                MethodInfo method1 = ourControl.GetMethod(pinName, BindingFlags.Instance | BindingFlags.Public);
-                MethodInfo method2 = ourControl.GetMethod(pinName, BindingFlags.Instance | BindingFlags.NonPublic);
+                MethodInfo method1 = classType.GetMethod(pinName, BindingFlags.Instance | BindingFlags.Public);
+                MethodInfo method2 = classType.GetMethod(pinName, BindingFlags.Instance | BindingFlags.NonPublic);
                 
                 if (method1 != null || method2 != null)
                     bVerify = true;

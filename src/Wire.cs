@@ -129,10 +129,10 @@ namespace TalroRix
 			// A direct cast, so an object in the lists that doesn't implement ITalroRix throws
 			// InvalidCastException here instead of returning false. The index argument is ignored
 			// in the comparison.
-			ITalroRix isw = (ITalroRix)obj;
-			if ((( isw != null ) && (String.Equals(strControlName, isw.ControlName))) &&		
-				 (String.Equals(strFormName, isw.FormName)))				//optional clauses after
-				if ((strNamespace.Length == 0) || (String.Equals(strNamespace, isw.Namespace)))
+			ITalroRix talroRix = (ITalroRix)obj;
+			if ((( talroRix != null ) && (String.Equals(strControlName, talroRix.ControlName))) &&		
+				 (String.Equals(strFormName, talroRix.FormName)))				//optional clauses after
+				if ((strNamespace.Length == 0) || (String.Equals(strNamespace, talroRix.Namespace)))
 					return true;
 			return false;
 		}
