@@ -24,15 +24,15 @@ namespace TalroRix
 		/// </summary>
 		/// <param name="cName">The name of the class causing the exception</param>
 		/// <param name="pName">The name of the property causing the exception</param>
-		/// <param name="a">The actual length of the array</param>
-		/// <param name="b">The expected minimum length of the array</param>
-		public MinimumArrayLengthException(string cName, string pName, int a, int b) 
+		/// <param name="actualLength">The actual length of the array</param>
+		/// <param name="minimumLength">The expected minimum length of the array</param>
+		public MinimumArrayLengthException(string cName, string pName, int actualLength, int minimumLength) 
 			: base(MinimumArrayLengthException.m_cMessage, cName, pName)
 		{
-			// The constructor stores the lengths as given and never checks that a is below b; the
-			// caller decides that the array is too short.
-			m_actualLength = a;
-			m_minimumLength = b;
+			// The constructor stores the lengths as given and never checks that actualLength is
+			// below minimumLength; the caller decides that the array is too short.
+			m_actualLength = actualLength;
+			m_minimumLength = minimumLength;
 		}
 
 		/// <summary>
@@ -41,14 +41,14 @@ namespace TalroRix
 		/// </summary>
 		/// <param name="cName">The name of the class causing the exception</param>
 		/// <param name="pName">The name of the property causing the exception</param>
-		/// <param name="a">The actual length of the array</param>
-		/// <param name="b">The expected minimum length of the array</param>
+		/// <param name="actualLength">The actual length of the array</param>
+		/// <param name="minimumLength">The expected minimum length of the array</param>
 		/// <param name="inner">The inner exception that was the cause for this exception.</param>
-		public MinimumArrayLengthException(string cName, string pName, int a, int b, Exception inner) 
+		public MinimumArrayLengthException(string cName, string pName, int actualLength, int minimumLength, Exception inner) 
 			: base(MinimumArrayLengthException.m_cMessage, cName, pName, inner)
 		{
-			m_actualLength = a;
-			m_minimumLength = b;
+			m_actualLength = actualLength;
+			m_minimumLength = minimumLength;
 		}
 
 		/// <summary>
